@@ -105,8 +105,7 @@ public class UIManager : MonoBehaviour {
 		JoystickSlider3StartPos = JoystickSlider3.transform.localPosition;
 		}
 		
-		// Level 2 is set twice with the same value; levels not listed keep the Inspector value of
-		// taskCount.
+		// Levels not listed keep the Inspector value of taskCount.
 		if(Application.loadedLevel==1){
 			taskCount=3;
 		}
@@ -119,7 +118,7 @@ public class UIManager : MonoBehaviour {
 		if(Application.loadedLevel==4){
 			taskCount=3;
 		}
-		if(Application.loadedLevel==2){
+		if(Application.loadedLevel==5){
 			taskCount=3;
 		}
 		taskFinishedCountText.text=taskFinishedCount + "/" + taskCount;

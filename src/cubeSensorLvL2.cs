@@ -26,8 +26,7 @@ public class cubeSensorLvL2 : MonoBehaviour {
 		
 		Debug.Log(other.gameObject.tag);
 		// type1 cubes count in both directions. A type2 cube counts on entry and then removes only
-		// this component; if the component is still alive on exit, exit adds another count instead
-		// of taking one away.
+		// this component; if the component is still alive on exit, exit takes the count away again.
 		if(other.gameObject.tag=="Finish"){			
 			if(type1){	
 				count++;
@@ -47,8 +46,8 @@ public class cubeSensorLvL2 : MonoBehaviour {
 				mainCam.SendMessage("decCubes");
 			}
 			if(type2){
-				count++;
-				mainCam.SendMessage("incCubes");
+				count--;
+				mainCam.SendMessage("decCubes");
 				
 			}
 		}
