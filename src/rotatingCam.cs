@@ -3,7 +3,7 @@ using UnityEngine;
 public class rotatingCam : MonoBehaviour {
 
 	public float speed;
-	public GameObject player;
+	private GameObject player;
 	private bool rotating = true;
 	
 	void Start () {
