@@ -82,14 +82,15 @@ namespace UnityEngine {
 	}
 
 	public static class PlayerPrefs {
+		const string file = "PlayerPrefs.txt";
 		public static Dictionary<string, int> values;
 		static PlayerPrefs () { Load(); }
 		public static void Load () {
-			values = File.Exists("PlayerPrefs.txt") ? File.ReadAllLines("PlayerPrefs.txt").Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
+			values = File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
 		}
 		public static int GetInt (string key) { int v; return values.TryGetValue(key, out v) ? v : 0; }
 		public static void SetInt (string key, int value) { values[key] = value; }
-		public static void Save () { File.WriteAllLines("PlayerPrefs.txt", values.Select(p => p.Key + "=" + p.Value)); }
+		public static void Save () { File.WriteAllLines(file, values.Select(p => p.Key + "=" + p.Value)); }
 	}
 
 	public static class AudioListener {
@@ -197,7 +198,8 @@ namespace UnityEngine {
 		}
 		public Vector3 forward {
 			get {
-				double x = eulerAngles.x * Math.PI / 180, y = eulerAngles.y * Math.PI / 180;
+				Vector3 e = eulerAngles;
+				double x = e.x * Math.PI / 180, y = e.y * Math.PI / 180;
 				return new Vector3((float)(Math.Sin(y) * Math.Cos(x)), (float)-Math.Sin(x), (float)(Math.Cos(y) * Math.Cos(x)));
 			}
 		}
