@@ -176,7 +176,7 @@ public static class Host {
 		ui.cubeCountTextMesh = Text("cubeCountTextMesh", "0");
 		ui.gameOverScreen = Make("gameOverScreen", active: false);
 		ui.gameLostScreen = Make("gameLostScreen", active: false);
-		ui.minuteText = Text("minuteText", "02");
+		ui.minuteText = Text("minuteText", "01");
 		ui.secondsText = Text("secondsText");
 		ui.sandLevelBar = Make("sandLevelBar").AddComponent<tk2dClippedSprite>();
 		ui.sand = Enumerable.Range(1, 4).Select(i => Make("sand" + i, active: false)).ToArray();

@@ -187,12 +187,12 @@ public class UIManager : MonoBehaviour {
 				showads.SendMessage("ShowInterstitial");
 				gameLostScreen.SetActive(true);
 		}
-		// When the seconds run out, the minute display shows the current minute and then counts it
-		// down; after minute 0 is spent, minuteInt becomes -1 and the loss branch fires.
+		// When the seconds run out, a minute is counted down and the minute display shows what is
+		// left (not below 00); after minute 0 is spent, minuteInt becomes -1 and the loss branch fires.
 		if ( gameTimer < 0 && minuteInt>-1)
 		{     		    
 		    gameTimer = 60f;
-			minuteText.text="0"+minuteInt.ToString();
+			minuteText.text="0"+Mathf.Max(minuteInt-1,0).ToString();
 			minuteInt--;
 			
 		}

@@ -28,6 +28,7 @@ public class excavatorControlManager : MonoBehaviour
 	public GameObject tempJoint;
 	public float turnValue ;
 	public float moveValue ;
+	private float wheelOffset;
 	public bool updatePosOnce;
 	//joint 3 update to sync
 	private Vector3 tempJoint2Value	; 
@@ -112,10 +113,9 @@ public class excavatorControlManager : MonoBehaviour
 		moveValue=move;
 		//update wheel texture
 		
-		float offset = Time.time * moveValue * -10.0f;
-		// Scrolls the wheel texture by time times move; since it uses Time.time, the offset jumps
-		// when the move value changes rather than building up smoothly.
-		wheel.renderer.material.SetTextureOffset("_MainTex", new Vector2(offset, 0));
+		// Scrolls the wheel texture by move each frame, so the offset builds up smoothly.
+		wheelOffset += Time.deltaTime * moveValue * -10.0f;
+		wheel.renderer.material.SetTextureOffset("_MainTex", new Vector2(wheelOffset, 0));
 	}
 	//scoop move
 	public void updateJoint1(float value ){

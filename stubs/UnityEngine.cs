@@ -53,6 +53,7 @@ namespace UnityEngine {
 	public static class Mathf {
 		public static float Clamp (float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int RoundToInt (float f) { return (int)Math.Round(f); }
+		public static int Max (int a, int b) { return Math.Max(a, b); }
 	}
 
 	public static class Time {

@@ -72,9 +72,9 @@ public class JobTests {
 	public void CountdownRollsOverMinutesAndLosesWhenTimeIsOut () {
 		Play(1, "wait 1", "send UI objectiveBtnStart", "wait 52.2");
 		Assert.Equal("07", Text("secondsText"));
-		Assert.Equal("02", Text("minuteText"));
-		Then("wait 8");
 		Assert.Equal("01", Text("minuteText"));
+		Then("wait 8");
+		Assert.Equal("00", Text("minuteText"));
 		Assert.DoesNotContain("interstitial", log.ToString());
 		Then("wait 60");
 		Assert.Equal("00", Text("minuteText"));
