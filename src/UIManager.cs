@@ -69,7 +69,7 @@ public class UIManager : MonoBehaviour {
 		//move when touch
 		rightJoystickStartPos=rightJoystick.transform.localPosition;
 		leftJoystickStartPos=leftJoystick.transform.localPosition;
-		leftJoystickJointResetPos=leftJoystickJoint.transform.eulerAngles;
+		leftJoystickJointResetPos=leftJoystickJoint.eulerAngles;
 		// The joystick may travel 0.17 units each way from its rest position on both axes;
 		// LateUpdate clamps to these four bounds.
 		clampValues[0]=leftJoystickStartPos.x-.17f;
@@ -92,7 +92,7 @@ public class UIManager : MonoBehaviour {
 		{			
 		mainCam.transform.position = internalCamPos.transform.position;
 		mainCam.transform.eulerAngles  = internalCamPos.transform.eulerAngles;		
-		mainCam.gameObject.transform.parent=internalCamPos.gameObject.transform;
+		mainCam.transform.parent=internalCamPos.transform;
 		// The sliders are reset before their start positions are recorded, so every lever's rest x
 		// is 0.17 and later offsets are measured from there.
 		ResetJoystick1 ();
@@ -201,11 +201,11 @@ public class UIManager : MonoBehaviour {
 			// Rounded seconds of 9 or less get a leading zero, so 7.4 shows as "07".
 			if(Mathf.RoundToInt(gameTimer)<=9)
 			{
-				secondsText.GetComponent<tk2dTextMesh>().text = "0"+Mathf.RoundToInt(gameTimer).ToString();
+				secondsText.text = "0"+Mathf.RoundToInt(gameTimer).ToString();
 				secondsText.Commit();	
 			}else
 			{
-				secondsText.GetComponent<tk2dTextMesh>().text = Mathf.RoundToInt(gameTimer).ToString();
+				secondsText.text = Mathf.RoundToInt(gameTimer).ToString();
 				secondsText.Commit();	
 			}
 			
@@ -221,12 +221,12 @@ public class UIManager : MonoBehaviour {
 			float moveValue=leftJoystickStartPos.y-leftJoystick.transform.localPosition.y;
 			
 			player.GetComponent<excavatorControlManager>().updateExcavator(-turnValue,-moveValue);
-			Vector3 tempJoint=leftJoystickJoint.transform.localEulerAngles;
+			Vector3 tempJoint=leftJoystickJoint.localEulerAngles;
 			// Scales the offset into a tilt of the on-screen stick model: the full 0.17 travel
 			// gives about 25.5 degrees.
 			tempJoint.x=turnValue*150f;
 			tempJoint.z=moveValue*150f;
-			leftJoystickJoint.transform.localEulerAngles=tempJoint;
+			leftJoystickJoint.localEulerAngles=tempJoint;
 		}		
 	}
 
@@ -268,7 +268,7 @@ public class UIManager : MonoBehaviour {
 		if(!updateMovement){
 			player.GetComponent<excavatorControlManager>().audioSrc[1].enabled=true;
 			updateMovement=true;
-			if(rotateCam.gameObject.activeInHierarchy==true){
+			if(rotateCam.activeInHierarchy==true){
 				rotateCam.SendMessage("deactivate");
 			}
 		}
@@ -281,7 +281,7 @@ public class UIManager : MonoBehaviour {
 		float valueBase=JoystickSlider1StartPos.x-JoystickSlider1.transform.localPosition.x;
 		player.GetComponent<excavatorControlManager>().updateJoint1(-valueBase);
 		
-		if(rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("deactivate");
 		}
 		
@@ -292,7 +292,7 @@ public class UIManager : MonoBehaviour {
 		float valueRot=JoystickSlider2StartPos.x-JoystickSlider2.transform.localPosition.x;
 		player.GetComponent<excavatorControlManager>().updateJoint2(valueRot);
 		 
-		if(rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("deactivate");
 		}
 		
@@ -305,7 +305,7 @@ public class UIManager : MonoBehaviour {
 		float valueRot=JoystickSlider3StartPos.x-JoystickSlider3.transform.localPosition.x;
 		player.GetComponent<excavatorControlManager>().updateJoint3(valueRot);
 		
-		if(rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("deactivate");
 		}
 	}
@@ -330,16 +330,16 @@ public class UIManager : MonoBehaviour {
 	public void ResetLeftTouchJoystick()
 	{	
 		leftJoystick.transform.localPosition=leftJoystickStartPos;
-		leftJoystickJoint.transform.eulerAngles=leftJoystickJointResetPos;
+		leftJoystickJoint.eulerAngles=leftJoystickJointResetPos;
 		updateMovement=false;
 		player.GetComponent<excavatorControlManager>().updateExcavator(0,0);
 		player.GetComponent<excavatorControlManager>().audioSrc[1].enabled=false;
 		//update rotating cam
-		if(rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("activate");
 		}
 		
-		leftJoystickGUI.GetComponent<tk2dSprite>().SetSprite("0");
+		leftJoystickGUI.SetSprite("0");
 	}
 	//Move Right Touch js at original position
 	public void ResetRightTouchJoystick()
@@ -353,46 +353,46 @@ public class UIManager : MonoBehaviour {
 	{
 		// The null check matters here because Start calls these resets before Update has filled
 		// rotateCam.
-		if(rotateCam!=null && rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam!=null && rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("activate");
 		}
 		
 		float valueBase=0.17f;
-		sliderGUI[0].GetComponent<tk2dSprite>().SetSprite("lever_0");
+		sliderGUI[0].SetSprite("lever_0");
 		JoystickSlider1.transform.localPosition=new Vector3(valueBase,JoystickSlider1.transform.localPosition.y,JoystickSlider1.transform.localPosition.z);
-		Vector3 temp=levelJoint1.transform.eulerAngles;
+		Vector3 temp=levelJoint1.eulerAngles;
 		temp.z=270;
-		levelJoint1.transform.eulerAngles=temp;
+		levelJoint1.eulerAngles=temp;
 		
 	}
 	public void ResetJoystick2()
 	{
-		if(rotateCam!=null && rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam!=null && rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("activate");
 		}
 		
 		float valueBase=0.17f;
-		sliderGUI[1].GetComponent<tk2dSprite>().SetSprite("lever_0");
+		sliderGUI[1].SetSprite("lever_0");
 		JoystickSlider2.transform.localPosition=new Vector3(valueBase,JoystickSlider2.transform.localPosition.y,JoystickSlider2.transform.localPosition.z);
-		Vector3 temp=levelJoint2.transform.eulerAngles;
+		Vector3 temp=levelJoint2.eulerAngles;
 		temp.z=270;
-		levelJoint2.transform.eulerAngles=temp;
+		levelJoint2.eulerAngles=temp;
 		
 		
 	}
 	public void ResetJoystick3()
 	{
-		if(rotateCam!=null && rotateCam.gameObject.activeInHierarchy==true){
+		if(rotateCam!=null && rotateCam.activeInHierarchy==true){
 			rotateCam.SendMessage("activate");
 		}
 
 		float valueBase=0.17f;
 		
-		sliderGUI[2].GetComponent<tk2dSprite>().SetSprite("lever_0");
+		sliderGUI[2].SetSprite("lever_0");
 		JoystickSlider3.transform.localPosition=new Vector3(valueBase,JoystickSlider3.transform.localPosition.y,JoystickSlider3.transform.localPosition.z);
-		Vector3 temp=levelJoint3.transform.eulerAngles;
+		Vector3 temp=levelJoint3.eulerAngles;
 		temp.z=270;
-		levelJoint3.transform.eulerAngles=temp;
+		levelJoint3.eulerAngles=temp;
 
 		
 	}
@@ -411,14 +411,14 @@ public class UIManager : MonoBehaviour {
 
 			mainCam.transform.position = externalCamPos.transform.position;
 			mainCam.transform.eulerAngles  = externalCamPos.transform.eulerAngles;						
-			mainCam.gameObject.transform.parent=externalCamPos.gameObject.transform;
+			mainCam.transform.parent=externalCamPos.transform;
 				camSwitchCount++;		
 				driverView.SetActive(false);
 			
 		} else {
 			mainCam.transform.position = internalCamPos.transform.position;
 			mainCam.transform.eulerAngles  = internalCamPos.transform.eulerAngles;						
-			mainCam.gameObject.transform.parent=internalCamPos.gameObject.transform;
+			mainCam.transform.parent=internalCamPos.transform;
 				camSwitchCount = 0;
 				driverView.SetActive(true);
 			

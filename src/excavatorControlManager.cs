@@ -120,15 +120,15 @@ public class excavatorControlManager : MonoBehaviour
 	//scoop move
 	public void updateJoint1(float value ){
 		Joint1.GetComponent<MouseLook>().rotationY += (value*jointSpeed) * Time.deltaTime;
-		Vector3 levelJoint1Clamped=levelJoint1.transform.eulerAngles;
+		Vector3 levelJoint1Clamped=levelJoint1.eulerAngles;
 		// The lever model turns twice as fast as the joint itself, then it is clamped to 232-306
 		// degrees (270 is the rest angle set by UIManager).
 		levelJoint1Clamped.z+=(value*jointSpeed) * Time.deltaTime*2;
-		levelJoint1.transform.eulerAngles=levelJoint1Clamped;
+		levelJoint1.eulerAngles=levelJoint1Clamped;
 		
 		// eulerAngles read back in 0-360, so clamping to 232-306 works only while the lever stays
 		// near 270 and does not wrap.
-		levelJoint1.transform.eulerAngles=new Vector3(levelJoint1.transform.eulerAngles.x,levelJoint1.transform.eulerAngles.y,Mathf.Clamp(levelJoint1.transform.eulerAngles.z,232,306));
+		levelJoint1.eulerAngles=new Vector3(levelJoint1.eulerAngles.x,levelJoint1.eulerAngles.y,Mathf.Clamp(levelJoint1.eulerAngles.z,232,306));
 			
 		updatePosOnce=false;
 	}
@@ -138,22 +138,22 @@ public class excavatorControlManager : MonoBehaviour
 updatePosOnce=true;
 		}
 		Joint2.GetComponent<MouseLook>().rotationY += (-value*jointSpeed) * Time.deltaTime;
-		Vector3 levelJoint2Clamped=levelJoint2.transform.eulerAngles;
+		Vector3 levelJoint2Clamped=levelJoint2.eulerAngles;
 		levelJoint2Clamped.z+=(-value*jointSpeed) * Time.deltaTime*2;
-		levelJoint2.transform.eulerAngles=levelJoint2Clamped;
+		levelJoint2.eulerAngles=levelJoint2Clamped;
 		
-		levelJoint2.transform.eulerAngles=new Vector3(levelJoint2.transform.eulerAngles.x,levelJoint2.transform.eulerAngles.y,Mathf.Clamp(levelJoint2.transform.eulerAngles.z,232,306));
+		levelJoint2.eulerAngles=new Vector3(levelJoint2.eulerAngles.x,levelJoint2.eulerAngles.y,Mathf.Clamp(levelJoint2.eulerAngles.z,232,306));
 		
 	}
 	//scoop drop
 	public void updateJoint3(float value ){
 	updatePosOnce=false;
 		Joint3.GetComponent<MouseLook>().rotationY += (-value*jointSpeed) * Time.deltaTime;
-		Vector3 levelJoint3Clamped=levelJoint3.transform.eulerAngles;
+		Vector3 levelJoint3Clamped=levelJoint3.eulerAngles;
 		levelJoint3Clamped.z+=(-value*jointSpeed) * Time.deltaTime*2;
-		levelJoint3.transform.eulerAngles=levelJoint3Clamped;
+		levelJoint3.eulerAngles=levelJoint3Clamped;
 		
-		levelJoint3.transform.eulerAngles=new Vector3(levelJoint3.transform.eulerAngles.x,levelJoint3.transform.eulerAngles.y,Mathf.Clamp(levelJoint3.transform.eulerAngles.z,232,306));
+		levelJoint3.eulerAngles=new Vector3(levelJoint3.eulerAngles.x,levelJoint3.eulerAngles.y,Mathf.Clamp(levelJoint3.eulerAngles.z,232,306));
 		
 	}
 	void FixedUpdate()
@@ -168,7 +168,7 @@ updatePosOnce=true;
 			}
 		}else{
 			if (turnValue > 0.02 || turnValue < -0.02) {
-				gameObject.transform.RotateAround(rotatePoint.transform.position,Vector3.up,turnValue*100*Time.deltaTime);
+				transform.RotateAround(rotatePoint.transform.position,Vector3.up,turnValue*100*Time.deltaTime);
 			}
 			
 		}
