@@ -44,9 +44,9 @@ public class excavatorControlManager : MonoBehaviour
 		AudioListener.volume=1;
 	}
 
-	public void  activateSand(int other) {
+	public void  activateSand(int stage) {
 
-		if (other==2) {
+		if (stage==2) {
 			if(sandQuad.activeSelf==true){
 				Instantiate(fallingSandParticle,sandQuad.transform.position,sandQuad.transform.rotation);	
 			}
@@ -67,10 +67,10 @@ public class excavatorControlManager : MonoBehaviour
 	
 	}
 
-	public void  clampInput(string other) {
+	public void  clampInput(string side) {
 		
 		collisionInputClamp = true;
-		hitPosition = other;
+		hitPosition = side;
 	
 	}
 	
