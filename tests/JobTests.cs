@@ -1,4 +1,4 @@
-// One test for each job of the game (see ../shared/jobs.md), played through the example's level as
+// One test for each job of the game, played through the example's level as
 // the program joins it, then the rules that the jobs rest on. The engine stand-in is static like
 // Unity's, so the tests run one at a time.
 using System.IO;
